@@ -350,8 +350,6 @@ namespace RaldaNo
         {
             lock (m_SafeUpdate)
             {
-                // RemoveRange drops items by Id, so an item matched here also removes any other
-                // entry that shares its Id.
                 List<T> lItem = FindAll(match);
                 if (lItem.Count > 0)
                 {
@@ -443,9 +441,9 @@ namespace RaldaNo
         {
             lock (m_SafeUpdate)
             {
-                // The Dictionary removes by Id alone, so a different object with the same Id also
-                // removes the indexed entry.
-                if (item.Id.HasValue && ContainsKey(item))
+                // Only the indexed item itself is removed; a different object with the same Id
+                // leaves the entry in place.
+                if (item.Id.HasValue && Contains(item))
                 {
                     return m_Dict.Remove(item.Id.Value);
                 }
@@ -637,14 +635,17 @@ namespace RaldaNo
                     }
                 }
 
-                //items before insert
-                for (int i = 0; i < index; i++)
+                //items before insert: index counts the items left once the moved ones are taken
+                //out, as InsertRange does
+                int i = 0;
+                for (int kept = 0; i < Count && kept < index; i++)
                 {
                     T itm = m_List[i];
                     if (itm.Id.HasValue)
                     {
                         if (!hsIDs.Contains(itm.Id.Value))
                         {
+                            kept++;
                             yield return itm;
                         }
                     }
@@ -657,7 +658,7 @@ namespace RaldaNo
                 }
 
                 //items after insert
-                for (int i = index; i < Count; i++)
+                for (; i < Count; i++)
                 {
                     T itm = m_List[i];
                     if (itm.Id.HasValue)
@@ -1058,9 +1059,7 @@ namespace RaldaNo
             if (checkIsAllowed != null)
             {
                 var prev = default(T);
-                // The check previews with the unclamped toPos, while the move below uses toPos1.
-                // These differ when toPos is outside the range.
-                foreach (T item in EmulateInsertRange(toPos, new[] {m_List[fromPos]}))
+                foreach (T item in EmulateInsertRange(toPos1, new[] {m_List[fromPos]}))
                 {
                     if (prev != null && checkIsAllowed(prev, item) == false)
                     {
@@ -1101,7 +1100,7 @@ namespace RaldaNo
             if (checkIsAllowed != null)
             {
                 var prev = default(T);
-                foreach (T itm in EmulateInsertRange(toPos, new[] { itemToMove }))
+                foreach (T itm in EmulateInsertRange(toPos1, new[] { itemToMove }))
                 {
                     if (prev != null && checkIsAllowed(prev, itm) == false)
                     {
@@ -1310,13 +1309,13 @@ namespace RaldaNo
                 {
                     throw DublicateIdEx(item.Id.Value);
                 }
-                // The index entry is written before the list insert. An index out of range throws
-                // after m_Dict has already been updated.
+                // The list insert comes first, so an index out of range throws before m_Dict is
+                // changed.
+                m_List.Insert(index, item);
                 if (AddToDict(item) == false)
                 {
                     throw CanNotAddEx(item);
                 }
-                m_List.Insert(index, item);
             }
         }
 
