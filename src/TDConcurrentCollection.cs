@@ -414,9 +414,8 @@ namespace RaldaNo
             {
                 ModifyList(() =>
                 {
-                    // The list lookup uses item equality, not Id, so an earlier instance with the
-                    // same Id is found only if it is equal to the new one.
-                    var index = m_List.IndexOf(item);
+                    // The earlier instance is found by Id, so the new one takes its position.
+                    var index = m_List.FindIndex(i => i.Id == item.Id);
                     if (index == -1)
                     {
                         m_List.Add(item);
@@ -488,9 +487,9 @@ namespace RaldaNo
                     }
                 });
 
-                // RunSynchronously may run the task inline or queue it on SyncContext; the wait
-                // flag only blocks when asked.
-                t.RunSynchronously(SyncContext);
+                // The task is queued on SyncContext and the caller goes on; the wait flag only
+                // blocks when asked.
+                t.Start(SyncContext);
 
                 if (wait)
                 {
