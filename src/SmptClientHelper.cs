@@ -194,8 +194,6 @@ namespace RaldaNo
             }
             catch (Exception ex)
             {
-                LastError = ex;
-
                 string reciever = toName ?? "null";
                 // The recipient name is logged rather than the addresses; "null" stands in when no
                 // name is given.
@@ -205,6 +203,9 @@ namespace RaldaNo
                 // admin send cannot recurse.
                 if (notifyAdminOnError)
                     this.SendEmailToAdmin("Could not send Email to Client: " + reciever, ex.Message);
+
+                // Set after the admin mail, whose own SendMail clears LastError.
+                LastError = ex;
 
                 // Without showErrors the failure is returned only as false and LastError.
                 if (showErrors)
