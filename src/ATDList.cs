@@ -143,8 +143,7 @@ namespace RaldaNo
         int System.Collections.IList.Add(Object item)
         {
             VerifyValueType(item);
-            this.Add((T)item);
-            return this.Count - 1;
+            return this.Add((T)item) ? this.Count - 1 : -1;
         }
 
         bool System.Collections.IList.Contains(Object item)

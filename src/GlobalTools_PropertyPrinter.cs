@@ -18,6 +18,8 @@ namespace RaldaNo
             PropertyInfo[] properties = obj.GetType().GetProperties();
             foreach (PropertyInfo property in properties)
             {
+                // Indexers take arguments, so they have no single value to print.
+                if (property.GetIndexParameters().Length > 0) continue;
                 object value = property.GetValue(obj, null);
                 if (suppressDefault && IsDefaultFor(value, property.PropertyType)) continue;
 

@@ -412,8 +412,8 @@ namespace RaldaNo
         {
             if (item?.Id == null) return false;
 
-            // A fresh list here is never seen by the caller, yet true is still returned.
-            if (list == null) list = new List<T>();
+            // A null list cannot take the item, so it is not stored.
+            if (list == null) return false;
 
             if (list.FindIndex(obj => obj.Id == item.Id) >= 0) return false;
 

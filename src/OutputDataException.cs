@@ -59,6 +59,7 @@ namespace RaldaNo
             m_ExceptionData = exceptionData;
         }
         public OutputDataException(string message, OutputDataExceptionTypeEnum exceptionType = OutputDataExceptionTypeEnum.Error, Exception innerException = null)
+            : base(message, innerException)
         {
             var ed = new ExceptionData
             {

@@ -69,10 +69,10 @@ namespace RaldaNo
                 throw new ArgumentNullException(nameof(item.Id));
             }
             // A duplicate Id is ignored without an error; the list only grows when the dictionary
-            // insert wins.
-            if (m_Dict.TryAdd(item.Id.Value, item))
+            // insert wins. Both run under the list lock, so a Clear cannot come between them.
+            lock (m_ListLocker)
             {
-                lock (m_ListLocker)
+                if (m_Dict.TryAdd(item.Id.Value, item))
                 {
                     ModifyList(() => m_List.Add(item));
                 }
@@ -91,12 +91,10 @@ namespace RaldaNo
 
         public void Clear()
         {
-            // The dictionary is emptied before the list, so for a moment readers can see list
-            // items with no dictionary entry.
-            m_Dict.Clear();
-
+            // The dictionary and the list are emptied under the list lock, which adds also take.
             lock (m_ListLocker)
             {
+                m_Dict.Clear();
                 ModifyList(() => m_List.Clear());
             }
         }
@@ -152,9 +150,9 @@ namespace RaldaNo
                 throw new ArgumentNullException(nameof(item.Id));
             }
 
-            if (m_Dict.TryAdd(item.Id.Value, item))
+            lock (m_ListLocker)
             {
-                lock (m_ListLocker)
+                if (m_Dict.TryAdd(item.Id.Value, item))
                 {
                     ModifyList(() => m_List.Insert(index, item));
                 }
@@ -407,11 +405,11 @@ namespace RaldaNo
                 throw new ArgumentNullException(nameof(item.Id));
             }
 
-            // Replaces any item with the same Id.
-            m_Dict.AddOrUpdate(item.Id.Value, item, (id, oldItem) => item); // Add if not exists, replace if already exists
-            
             lock (m_ListLocker)
             {
+                // Replaces any item with the same Id.
+                m_Dict.AddOrUpdate(item.Id.Value, item, (id, oldItem) => item); // Add if not exists, replace if already exists
+
                 ModifyList(() =>
                 {
                     // The earlier instance is found by Id, so the new one takes its position.
@@ -430,17 +428,20 @@ namespace RaldaNo
 
         public bool AddUnique(T item)
         {
-            // The Id check and Add are separate steps, so a concurrent add can slip in between;
-            // Add then ignores the duplicate and this still returns true.
-            if (ContainsId(item.Id)) return false;
-            try
+            // The Id check and Add run under the list lock that adds take, so no concurrent add
+            // can slip in between.
+            lock (m_ListLocker)
             {
-                Add(item);
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
+                if (ContainsId(item.Id)) return false;
+                try
+                {
+                    Add(item);
+                    return true;
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
             }
         }
 

@@ -31,12 +31,15 @@ namespace RaldaNo.Security
         [SuppressMessage("Naming", "CA1720:Identifiers should not contain type names", Justification = "There is no reasonable alternative to calling it Int64, and the current pattern accomodates future changes")]
         public static SecurityManager GetInstance(Int64 userId)
         {
-            // The check and add are unsynchronized, so concurrent calls for a new userId can race
-            // on the shared dictionary.
-            if (!m_InstanceList.ContainsKey(userId))
-                m_InstanceList.Add(userId, new SecurityManager());
+            // The check and add run under one lock, so concurrent calls for a new userId share
+            // one instance.
+            lock (m_InstanceList)
+            {
+                if (!m_InstanceList.ContainsKey(userId))
+                    m_InstanceList.Add(userId, new SecurityManager());
 
-            return m_InstanceList[userId];
+                return m_InstanceList[userId];
+            }
         }
 
         #endregion

@@ -65,6 +65,7 @@ namespace RaldaNo.Tests
             Assert.DoesNotContain(lines, l => l.Contains("Code:"));
             Assert.Contains("Code: (null)", new Item(1).PrintAllProperties(0, false));
             Assert.Equal("{Null}", ((object)null).PrintAllProperties());
+            Assert.Contains("Count: 2", new List<int> { 1, 2 }.PrintAllProperties());
         }
 
         #endregion

@@ -1,6 +1,8 @@
 namespace RaldaNo.Tests
 {
+    using System.Linq;
     using System.Threading;
+    using System.Threading.Tasks;
     using RaldaNo.Security;
     using Xunit;
 
@@ -20,6 +22,16 @@ namespace RaldaNo.Tests
             Assert.Equal("ann", Thread.CurrentPrincipal.Identity.Name);
             Assert.True(Thread.CurrentPrincipal.IsInRole("B"));
             Assert.False(Thread.CurrentPrincipal.IsInRole("C"));
+
+            // Threads asking at once for the same new user ids share one instance per id.
+            var start = new ManualResetEventSlim();
+            var seen = Enumerable.Range(0, 2).Select(t => Task.Factory.StartNew(() =>
+            {
+                start.Wait();
+                return Enumerable.Range(1000, 20000).Select(id => SecurityManager.GetInstance(id)).ToArray();
+            }, TaskCreationOptions.LongRunning)).ToArray();
+            start.Set();
+            Assert.Equal(seen[0].Result, seen[1].Result);
         }
     }
 }

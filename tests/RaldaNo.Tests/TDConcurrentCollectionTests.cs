@@ -38,6 +38,18 @@ namespace RaldaNo.Tests
             Parallel.For(0, 1000, i => shared.Add(new Item(i)));
             Assert.Equal(1000, shared.Count);
             Assert.Equal(1000, shared.ImmediateCount);
+
+            // An Add held at the lock while Clear runs must not leave the list and dictionary apart.
+            var cleared = new TDConcurrentCollection<Item>();
+            var adder = new Thread(() => cleared.Add(new Item(1)));
+            lock (((System.Collections.ICollection)cleared).SyncRoot)
+            {
+                adder.Start();
+                SpinWait.SpinUntil(() => adder.ThreadState.HasFlag(ThreadState.WaitSleepJoin));
+                cleared.Clear();
+            }
+            adder.Join();
+            Assert.Equal(cleared.Count, cleared.ImmediateCount);
         }
 
         [Fact]
