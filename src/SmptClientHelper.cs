@@ -22,6 +22,11 @@ namespace RaldaNo
         private readonly SmtpClient m_Smtp;
 
         /// <summary>
+        /// The sync root for sending through and disposing <see cref="m_Smtp"/>.
+        /// </summary>
+        private readonly object m_SmtpLocker = new object();
+
+        /// <summary>
         /// Indicates if object has been disposed.
         /// </summary>
         private bool m_IsDisposed;
@@ -97,7 +102,11 @@ namespace RaldaNo
             if (!m_IsDisposed)
             {
                 if (disposing)
-                    this.m_Smtp?.Dispose();
+                {
+                    // Waits for a send in progress on another thread.
+                    lock (this.m_SmtpLocker)
+                        this.m_Smtp?.Dispose();
+                }
 
                 m_IsDisposed = true;
             }
@@ -187,7 +196,9 @@ namespace RaldaNo
                         }
                     }
 
-                    this.m_Smtp.Send(m);
+                    // SmtpClient allows one send at a time, and Dispose waits for it.
+                    lock (this.m_SmtpLocker)
+                        this.m_Smtp.Send(m);
 
                     return true;
                 }
