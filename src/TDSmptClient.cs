@@ -122,7 +122,8 @@ namespace RaldaNo
                     return;
 
                 // The SMTP client is disposed before the reference is cleared; the next access
-                // builds a new one from the current settings.
+                // builds a new one from the current settings. Each send holds this lock, so a send
+                // in progress finishes first.
                 m_Instance.SmtpClient.Dispose();
                 m_Instance = null;
             }
@@ -152,7 +153,8 @@ namespace RaldaNo
         {
             // Sends from the configured address as HTML using Encoding.Default, and notifies the
             // administrator on failure.
-            return Instance.SmtpClient.SendMail(toAddresses, toName, subject, body, attachments, showErrors);
+            lock (m_InstanceLocker)
+                return Instance.SmtpClient.SendMail(toAddresses, toName, subject, body, attachments, showErrors);
         }
 
 
@@ -170,7 +172,11 @@ namespace RaldaNo
         /// <param name="attachments">List of attachments.</param>
         /// <param name="showErrors">True to display error messages.</param>
         /// <returns>True on success.</returns>
-        public static bool SendMail(string fromAddress, string fromName, string[] toAddresses, string toName, string subject, string body, bool isBodyHtml, Encoding bodyEncoding, Attachment[] attachments, bool showErrors) => Instance.SmtpClient.SendMail(fromAddress, fromName, toAddresses, toName, subject, body, isBodyHtml, bodyEncoding, attachments, showErrors, true);
+        public static bool SendMail(string fromAddress, string fromName, string[] toAddresses, string toName, string subject, string body, bool isBodyHtml, Encoding bodyEncoding, Attachment[] attachments, bool showErrors)
+        {
+            lock (m_InstanceLocker)
+                return Instance.SmtpClient.SendMail(fromAddress, fromName, toAddresses, toName, subject, body, isBodyHtml, bodyEncoding, attachments, showErrors, true);
+        }
 
         /// <summary>
         /// Sends email.
@@ -182,7 +188,11 @@ namespace RaldaNo
         /// <param name="attachments">List of attachments.</param>
         /// <param name="showErrors">True to display error messages.</param>
         /// <returns>True on success.</returns>
-        public static bool SendMail(string[] toAddresses, string toName, string subject, string body, Attachment[] attachments, bool showErrors, bool notifyAdminOnError) => Instance.SmtpClient.SendMail(toAddresses, toName, subject, body, attachments, showErrors, notifyAdminOnError);
+        public static bool SendMail(string[] toAddresses, string toName, string subject, string body, Attachment[] attachments, bool showErrors, bool notifyAdminOnError)
+        {
+            lock (m_InstanceLocker)
+                return Instance.SmtpClient.SendMail(toAddresses, toName, subject, body, attachments, showErrors, notifyAdminOnError);
+        }
 
         /// <summary>
         /// Sends email.
@@ -198,13 +208,21 @@ namespace RaldaNo
         /// <param name="attachments">List of attachments.</param>
         /// <param name="showErrors">True to display error messages.</param>
         /// <returns>True on success.</returns>
-        public static bool SendMail(string fromAddress, string fromName, string[] toAddresses, string toName, string subject, string body, bool isBodyHtml, Encoding bodyEncoding, Attachment[] attachments, bool showErrors, bool notifyAdminOnError) => Instance.SmtpClient.SendMail(fromAddress, fromName, toAddresses, toName, subject, body, isBodyHtml, bodyEncoding, attachments, showErrors, notifyAdminOnError);
+        public static bool SendMail(string fromAddress, string fromName, string[] toAddresses, string toName, string subject, string body, bool isBodyHtml, Encoding bodyEncoding, Attachment[] attachments, bool showErrors, bool notifyAdminOnError)
+        {
+            lock (m_InstanceLocker)
+                return Instance.SmtpClient.SendMail(fromAddress, fromName, toAddresses, toName, subject, body, isBodyHtml, bodyEncoding, attachments, showErrors, notifyAdminOnError);
+        }
 
         /// <summary>
         /// Optional parameters let this overload also accept the same calls as the eleven-argument
         /// form; overload resolution picks the one without defaults.
         /// </summary>
-        public static bool SendMail(string fromAddress, string fromName, string[] toAddresses, string toName, string subject, string body, bool isBodyHtml, Encoding bodyEncoding, Attachment[] attachments, bool showErrors, bool notifyAdminOnError = true, string[] replyTo = null) => Instance.SmtpClient.SendMail(fromAddress, fromName, toAddresses, toName, subject, body, isBodyHtml, bodyEncoding, attachments, showErrors, notifyAdminOnError, replyTo);
+        public static bool SendMail(string fromAddress, string fromName, string[] toAddresses, string toName, string subject, string body, bool isBodyHtml, Encoding bodyEncoding, Attachment[] attachments, bool showErrors, bool notifyAdminOnError = true, string[] replyTo = null)
+        {
+            lock (m_InstanceLocker)
+                return Instance.SmtpClient.SendMail(fromAddress, fromName, toAddresses, toName, subject, body, isBodyHtml, bodyEncoding, attachments, showErrors, notifyAdminOnError, replyTo);
+        }
 
         /// <summary>
         /// Sends email.
@@ -220,7 +238,11 @@ namespace RaldaNo
         /// <param name="attachments">List of attachments.</param>
         /// <param name="showErrors">True to display error messages.</param>
         /// <returns>True on success.</returns>
-        public static bool SendMail(string fromAddress, string fromName, string[] toAddresses, string toName, string subject, string body, bool isBodyHtml, Encoding bodyEncoding, Attachment[] attachments, bool showErrors, bool notifyAdminOnError, string[] replyTo, string[] ccEmailAddress) => Instance.SmtpClient.SendMail(fromAddress, fromName, toAddresses, toName, subject, body, isBodyHtml, bodyEncoding, attachments, showErrors, notifyAdminOnError, replyTo, ccEmailAddress, null);
+        public static bool SendMail(string fromAddress, string fromName, string[] toAddresses, string toName, string subject, string body, bool isBodyHtml, Encoding bodyEncoding, Attachment[] attachments, bool showErrors, bool notifyAdminOnError, string[] replyTo, string[] ccEmailAddress)
+        {
+            lock (m_InstanceLocker)
+                return Instance.SmtpClient.SendMail(fromAddress, fromName, toAddresses, toName, subject, body, isBodyHtml, bodyEncoding, attachments, showErrors, notifyAdminOnError, replyTo, ccEmailAddress, null);
+        }
 
         /// <summary>
         /// Sends email.
@@ -236,14 +258,22 @@ namespace RaldaNo
         /// <param name="attachments">List of attachments.</param>
         /// <param name="showErrors">True to display error messages.</param>
         /// <returns>True on success.</returns>
-        public static bool SendMail(string fromAddress, string fromName, string[] toAddresses, string toName, string subject, string body, bool isBodyHtml, Encoding bodyEncoding, Attachment[] attachments, bool showErrors, bool notifyAdminOnError, string[] replyTo, string[] ccEmailAddress, string[] bccEmailAddress) => Instance.SmtpClient.SendMail(fromAddress, fromName, toAddresses, toName, subject, body, isBodyHtml, bodyEncoding, attachments, showErrors, notifyAdminOnError, replyTo, ccEmailAddress, bccEmailAddress);
+        public static bool SendMail(string fromAddress, string fromName, string[] toAddresses, string toName, string subject, string body, bool isBodyHtml, Encoding bodyEncoding, Attachment[] attachments, bool showErrors, bool notifyAdminOnError, string[] replyTo, string[] ccEmailAddress, string[] bccEmailAddress)
+        {
+            lock (m_InstanceLocker)
+                return Instance.SmtpClient.SendMail(fromAddress, fromName, toAddresses, toName, subject, body, isBodyHtml, bodyEncoding, attachments, showErrors, notifyAdminOnError, replyTo, ccEmailAddress, bccEmailAddress);
+        }
 
         /// <summary>
         /// Sends a Warning email to the super admin email address
         /// </summary>
         /// <param name="subject">Email subject.</param>
         /// <param name="body">Email body.</param>
-        public static void SendEmailToAdmin(string subject, string body) => Instance.SmtpClient.SendEmailToAdmin(subject, body);
+        public static void SendEmailToAdmin(string subject, string body)
+        {
+            lock (m_InstanceLocker)
+                Instance.SmtpClient.SendEmailToAdmin(subject, body);
+        }
 
         /// <summary>
         /// Semicolon-separated lists are valid only if every part matches.
