@@ -22,11 +22,6 @@ namespace RaldaNo
         private readonly SmtpClient m_Smtp;
 
         /// <summary>
-        /// The sync root for sending through and disposing <see cref="m_Smtp"/>.
-        /// </summary>
-        private readonly object m_SmtpLocker = new object();
-
-        /// <summary>
         /// Indicates if object has been disposed.
         /// </summary>
         private bool m_IsDisposed;
@@ -102,11 +97,7 @@ namespace RaldaNo
             if (!m_IsDisposed)
             {
                 if (disposing)
-                {
-                    // Waits for a send in progress on another thread.
-                    lock (this.m_SmtpLocker)
-                        this.m_Smtp?.Dispose();
-                }
+                    this.m_Smtp?.Dispose();
 
                 m_IsDisposed = true;
             }
@@ -196,9 +187,7 @@ namespace RaldaNo
                         }
                     }
 
-                    // SmtpClient allows one send at a time, and Dispose waits for it.
-                    lock (this.m_SmtpLocker)
-                        this.m_Smtp.Send(m);
+                    this.m_Smtp.Send(m);
 
                     return true;
                 }
