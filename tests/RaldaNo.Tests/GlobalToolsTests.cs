@@ -8,7 +8,7 @@ namespace RaldaNo.Tests
 
     public class GlobalToolsTests
     {
-        #region job 11: string helpers
+        #region String helpers
 
         [Fact]
         public void StringHelpers_AppendJoinAndCompareAsDocumented()
@@ -29,7 +29,7 @@ namespace RaldaNo.Tests
 
         #endregion
 
-        #region job 12: value conversion and printing
+        #region Value conversion and printing
 
         [Fact]
         public void Conversions_GiveDefaultsForNull()
@@ -70,7 +70,7 @@ namespace RaldaNo.Tests
 
         #endregion
 
-        #region job 13: set, dictionary and list helpers
+        #region Set, dictionary and list helpers
 
         [Fact]
         public void SetAndDictionaryHelpers_WorkAsDocumented()

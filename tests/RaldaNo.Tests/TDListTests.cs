@@ -24,7 +24,7 @@ namespace RaldaNo.Tests
             };
         }
 
-        #region job 1: id-indexed list
+        #region Id-indexed list
 
         [Fact]
         public void IdIndexedList_AddsFindsReplacesAndRemovesById()
@@ -108,7 +108,7 @@ namespace RaldaNo.Tests
 
         #endregion
 
-        #region job 2: reordering a list
+        #region Reordering a list
 
         [Fact]
         public void Reordering_MovesItemsAsDocumented()
@@ -184,7 +184,7 @@ namespace RaldaNo.Tests
 
         #endregion
 
-        #region job 3: delimited id lists
+        #region Delimited id lists
 
         [Fact]
         public void DelimitedIdLists_RoundTrip()
