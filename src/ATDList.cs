@@ -802,7 +802,7 @@ namespace RaldaNo
             VerifyValueType(item);
             T tItm = (T)item;
             // ReplaceById keeps the position of the old item. Add appends.
-            return !ContainsKey(tItm) ? Add(tItm) : ReplaceById((T)item);
+            return !ContainsKey(tItm) ? Add(tItm) : ReplaceById(tItm);
         }
 
         /// <summary>
@@ -897,10 +897,7 @@ namespace RaldaNo
                 m_Dict.Clear();
                 // Unlike RepairIndexSecure, duplicate Ids do not throw here: the last item with a
                 // given Id wins in the index.
-                m_List.ForEach(new Action<T>(item =>
-                    {
-                        AddToDict(item);
-                    }));
+                m_List.ForEach(item => AddToDict(item));
             }
         }
 
@@ -1048,9 +1045,9 @@ namespace RaldaNo
             }
 
             // The target is clamped into [0, Count-1]. Example: toPos 10 in a list of 5 gives 4.
-            int toPos1 = toPos < 0 ? 0 : toPos >= Count ? Count - 1 : toPos;
+            int targetPos = toPos < 0 ? 0 : toPos >= Count ? Count - 1 : toPos;
 
-            if (fromPos == toPos1)
+            if (fromPos == targetPos)
             {
                 return false;
             }
@@ -1058,7 +1055,7 @@ namespace RaldaNo
             if (checkIsAllowed != null)
             {
                 var prev = default(T);
-                foreach (T item in EmulateInsertRange(toPos1, new[] {m_List[fromPos]}))
+                foreach (T item in EmulateInsertRange(targetPos, new[] {m_List[fromPos]}))
                 {
                     if (prev != null && checkIsAllowed(prev, item) == false)
                     {
@@ -1070,11 +1067,11 @@ namespace RaldaNo
 
             lock (m_SafeUpdate)
             {
-                // Remove followed by Insert at toPos1 leaves the item exactly at toPos1 in the
-                // final list, whichever direction it moves.
+                // Remove followed by Insert at targetPos leaves the item exactly at targetPos in
+                // the final list, whichever direction it moves.
                 T itm = m_List[fromPos];
                 m_List.Remove(itm);
-                m_List.Insert(toPos1, itm);
+                m_List.Insert(targetPos, itm);
             }
 
             return true;
@@ -1089,9 +1086,9 @@ namespace RaldaNo
             // The position is found by Id. The Contains check above already ensured it is this
             // same instance.
             int fromPos = GetIdxById(itemToMove);
-            int toPos1 = toPos < 0 ? 0 : toPos >= Count ? Count - 1 : toPos;
+            int targetPos = toPos < 0 ? 0 : toPos >= Count ? Count - 1 : toPos;
 
-            if (fromPos < 0 || fromPos >= Count || fromPos == toPos1)
+            if (fromPos < 0 || fromPos >= Count || fromPos == targetPos)
             {
                 return false;
             }
@@ -1099,7 +1096,7 @@ namespace RaldaNo
             if (checkIsAllowed != null)
             {
                 var prev = default(T);
-                foreach (T itm in EmulateInsertRange(toPos1, new[] { itemToMove }))
+                foreach (T itm in EmulateInsertRange(targetPos, new[] { itemToMove }))
                 {
                     if (prev != null && checkIsAllowed(prev, itm) == false)
                     {
@@ -1112,7 +1109,7 @@ namespace RaldaNo
             lock (m_SafeUpdate)
             {
                 m_List.Remove(itemToMove);
-                m_List.Insert(toPos1, itemToMove);
+                m_List.Insert(targetPos, itemToMove);
             }
 
             return true;
@@ -1390,7 +1387,7 @@ namespace RaldaNo
 
         #endregion IList<T> Members
 
-        #region IIndexBy<T> members
+        #region ITDList members
 
         public object FindById(object item)
         {
