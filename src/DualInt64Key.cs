@@ -48,8 +48,7 @@ namespace RaldaNo
             {
                 return 1;
             }
-            var v = (DualInt64Key) obj;
-            return CompareTo(v);
+            return CompareTo((DualInt64Key) obj);
         }
 
         public bool Equals(DualInt64Key other)
@@ -62,8 +61,7 @@ namespace RaldaNo
         {
             if (obj is DualInt64Key)
             {
-                var v = (DualInt64Key) obj;
-                return Equals(v);
+                return Equals((DualInt64Key) obj);
             }
             return false;
         }

@@ -46,8 +46,7 @@ namespace RaldaNo
             {
                 return 1;
             }
-            var v = (DualIntKey) obj;
-            return CompareTo(v);
+            return CompareTo((DualIntKey) obj);
         }
 
         /// <summary>
@@ -62,8 +61,7 @@ namespace RaldaNo
         {
             if (obj is DualIntKey)
             {
-                var v = (DualIntKey) obj;
-                return Equals(v);
+                return Equals((DualIntKey) obj);
             }
             return false;
         }

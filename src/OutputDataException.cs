@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Runtime.Serialization;
 
 namespace RaldaNo
@@ -61,23 +62,21 @@ namespace RaldaNo
         public OutputDataException(string message, OutputDataExceptionTypeEnum exceptionType = OutputDataExceptionTypeEnum.Error, Exception innerException = null)
             : base(message, innerException)
         {
-            var ed = new ExceptionData
+            m_ExceptionData = new ExceptionData
             {
                 Message = message,
                 StackTrace = innerException?.StackTrace ?? base.StackTrace,
-                Status = 500, // Internal Server Error
+                Status = (int)HttpStatusCode.InternalServerError,
                 ExceptionType = (int)exceptionType
             };
-            m_ExceptionData = ed;
         }
         public ExceptionData GetExceptionData()
         {
             // Fills the trace on the shared instance, so the passed-in ExceptionData is changed
             // too.
-            var d = m_ExceptionData;
-            if (d.StackTrace == null)
+            if (m_ExceptionData.StackTrace == null)
             {
-                d.StackTrace = StackTrace;
+                m_ExceptionData.StackTrace = StackTrace;
             }
             return m_ExceptionData;
         }
