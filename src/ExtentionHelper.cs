@@ -118,10 +118,10 @@ namespace RaldaNo
         {
             if (forcedTypes == null) return;
 
-            System.Action<System.Type> lf = _ => { };
+            System.Action<System.Type> touch = _ => { };
             foreach (var item in forcedTypes)
             {
-                lf(item);
+                touch(item);
             }
         }
     }

@@ -14,13 +14,13 @@ namespace RaldaNo
         private static bool m_CurrentThreadIsProcessingItems;
 
         /// <summary>The list of tasks to be executed.</summary>
-        private readonly LinkedList<Task> m_Tasks = new LinkedList<Task>(); // protected by lock(tasks)
+        private readonly LinkedList<Task> m_Tasks = new LinkedList<Task>(); // protected by lock(m_Tasks)
 
         /// <summary>The maximum concurrency level allowed by this scheduler.</summary>
         private readonly int m_MaxDegreeOfParallelism;
 
         /// <summary>Whether the scheduler is currently processing work items.</summary>
-        private int m_DelegatesQueuedOrRunning = 0; // protected by lock(tasks)
+        private int m_DelegatesQueuedOrRunning = 0; // protected by lock(m_Tasks)
 
         /// <summary>
         /// The degree must be at least 1; a value of 1 gives strict first-in, first-out execution.
