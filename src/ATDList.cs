@@ -586,22 +586,20 @@ namespace RaldaNo
                 // The input is copied first, so the caller's sequence is read once and cannot
                 // change while the list is being modified.
                 List<T> lItems = collection.ToList();
+                foreach (T itm in lItems)
                 {
-                    foreach (T itm in lItems)
+                    // An item already present with the same Id is taken out of its old slot.
+                    // The new instance is then inserted at the target, which moves it.
+                    if (itm.Id.HasValue && ContainsKey(itm))
                     {
-                        // An item already present with the same Id is taken out of its old slot.
-                        // The new instance is then inserted at the target, which moves it.
-                        if (itm.Id.HasValue && ContainsKey(itm))
-                        {
-                            //silently remove to move it later
-                            m_List.Remove(m_Dict[itm.Id.Value]);
-                        }
-                        AddToDict(itm);
+                        //silently remove to move it later
+                        m_List.Remove(m_Dict[itm.Id.Value]);
                     }
-                    // The index is clamped because the removals above may have made Count smaller
-                    // than the requested index.
-                    m_List.InsertRange(Math.Min(index, Count), lItems);
+                    AddToDict(itm);
                 }
+                // The index is clamped because the removals above may have made Count smaller
+                // than the requested index.
+                m_List.InsertRange(Math.Min(index, Count), lItems);
             }
         }
 
